@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds road piece prefabs as a group.
+/// </summary>
+public class roadsPack: MonoBehaviour {
+	public GameObject[] roadGroup;
+}
