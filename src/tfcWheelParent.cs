@@ -8,11 +8,9 @@ public class tfcWheelParent : MonoBehaviour {
 
     void Start()
     {
+        InvokeRepeating("OptimizedUpdate", 1f, 0.2f);
     }
 
-    /// <summary>
-    /// Not a Unity message, so it runs only if something calls it by name.
-    /// </summary>
     void OptimizedUpdate()
     {
         if (!driverScript.crashed && Vector3.Distance(worldControl.wc.playerTransform.position,transform.position)<10) //optimize: only update near player
