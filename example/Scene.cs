@@ -11,6 +11,7 @@ public class Scene {
 	public GameObject trafficPrefab;
 	public Transform cam;
 	public touchControl touch;
+	public GameObject snow;
 
 	/// <summary>The DATA object with track, car and mode set as the inspector would; one frame runs
 	/// its Awake and Start.</summary>
@@ -83,7 +84,8 @@ public class Scene {
 		GameObject sky = Obj("Skylight", null);
 		sky.tag = "Skylight";
 		sky.AddComponent<Light>().color = new Color(1f, 0.8f, 0.6f);
-		Obj("snow", null, 0, 20, 0).AddComponent<snowFollow>();
+		snow = Obj("snow", null, 0, 20, 0);
+		snow.AddComponent<snowFollow>();
 
 		GameObject gp = Obj("gameplayControl", null);
 		gp.AddComponent<AudioSource>();
