@@ -140,13 +140,21 @@ public class Scene {
 		return root;
 	}
 
-	static GameObject PlayerCar() {
-		GameObject car = Obj("car1", null, layer: PlayerLayer);
-		car.tag = "Player";
+	// a car's root: tagged, on its layer, a 1000 kg body that gravity leaves alone, and its box;
+	// traffic moves by transform with a trigger box
+	static GameObject CarBody(string name, string tag, int layer, bool traffic) {
+		GameObject car = Obj(name, null, layer: layer);
+		car.tag = tag;
 		Rigidbody rb = car.AddComponent<Rigidbody>();
 		rb.mass = 1000;
+		rb.isKinematic = traffic;
 		rb.useGravity = false;
-		Box(car, new Vector3(0, 0.75f, 0), new Vector3(2, 1.5f, 4.5f), false);
+		Box(car, new Vector3(0, 0.75f, 0), new Vector3(2, 1.5f, 4.4f), traffic);
+		return car;
+	}
+
+	static GameObject PlayerCar() {
+		GameObject car = CarBody("car1", "Player", PlayerLayer, false);
 		car.AddComponent<VehicleController>();
 		car.AddComponent<VehicleStandardInput>().enabled = false;
 		playerCar p = car.AddComponent<playerCar>();
@@ -157,13 +165,7 @@ public class Scene {
 	}
 
 	static GameObject TrafficCar() {
-		GameObject car = Obj("trafficCar", null, layer: FrontLayer);
-		car.tag = "Traffic";
-		Rigidbody rb = car.AddComponent<Rigidbody>();
-		rb.mass = 1000;
-		rb.isKinematic = true;
-		rb.useGravity = false;
-		Box(car, new Vector3(0, 0.75f, 0), new Vector3(2, 1.5f, 4.4f), true);
+		GameObject car = CarBody("trafficCar", "Traffic", FrontLayer, true);
 		trafficDriver d = car.AddComponent<trafficDriver>();
 		d.driverSensor = Obj("sensor", car, 0, 1, 2.5f).transform;
 		d.rotatePivot = Obj("pivot", car, 0, 0, -1.3f).transform;
@@ -210,7 +212,7 @@ public class Scene {
 		string view = !follow.enabled ? "nose" : follow.distance == 8 ? "followHigh" : "follow";
 		string screens = (g.startScreen.activeSelf ? " start" : "") + (g.pauseScreen.activeSelf ? " pause" : "") + (g.finishScreen.activeSelf ? " finish" : "");
 		return g.txt_speed.text + " | " + g.txt_speedAVG.text + " | " + g.txt_distance.text + " | screens:" + screens
-			+ " | car " + w.playerTransform.position + " | cam " + view + " | traffic F " + w.trafficCountF + " B " + w.trafficCountB
+			+ " | car " + w.playerTransform.position + " | road ends z " + w.road1.spawnNext.position.z.ToString("F0") + " | cam " + view + " | traffic F " + w.trafficCountF + " B " + w.trafficCountB
 			+ " | credits " + DATA.gameData.money + (g.finishScreen.activeSelf ? "\n" + g.txt_earned.text : "");
 	}
 }
