@@ -90,6 +90,7 @@ namespace UnityEngine {
 		static System.Random rng = new System.Random();
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
-		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
+		// both ends included
+		public static float Range(float min, float max) => min + rng.Next(0, (1 << 24) + 1) / (float)(1 << 24) * (max - min);
 	}
 }
