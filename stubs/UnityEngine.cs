@@ -48,8 +48,8 @@ namespace UnityEngine {
 			if (!includeInactive && !activeInHierarchy) return new T[0];
 			return components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(o => !o.destroyed && o.tag == tag && o.activeInHierarchy).ToArray();
-		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(o => o.tag == tag && o.activeInHierarchy).ToArray();
+		public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(o => o.tag == tag && o.activeInHierarchy);
 	}
 
 	public class Component : Object {
@@ -234,7 +234,7 @@ namespace UnityEngine {
 		internal static List<Timer> invokes = new List<Timer>(), routines = new List<Timer>();
 		internal static double time;
 		static double fixedClock;
-		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+		static Dictionary<(Type, string), (MethodInfo, bool)> methods = new Dictionary<(Type, string), (MethodInfo, bool)>();
 
 		public static void Reset() {
 			objects.Clear(); doomed.Clear(); invokes.Clear(); routines.Clear(); Resources.registered.Clear(); Input.keysDown.Clear();
@@ -302,11 +302,14 @@ namespace UnityEngine {
 		}
 
 		internal static void Call(Component c, string name, object arg = null) {
-			if (!methods.TryGetValue((c.GetType(), name), out MethodInfo m))
-				methods[(c.GetType(), name)] = m = c.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (m == null) return;
+			if (!methods.TryGetValue((c.GetType(), name), out (MethodInfo m, bool takesArg) found)) {
+				found.m = c.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				found.takesArg = found.m?.GetParameters().Length > 0;
+				methods[(c.GetType(), name)] = found;
+			}
+			if (found.m == null) return;
 			try {
-				m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
+				found.m.Invoke(c, found.takesArg ? new[] { arg } : null);
 			} catch (TargetInvocationException e) {
 				Console.Error.WriteLine(e.InnerException);
 			}
