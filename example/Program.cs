@@ -1,9 +1,15 @@
 // The start: plays a race of the game from typed commands. Arguments: track car mode flow density.
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
-string[] a = args.Length == 5 ? args : new[] { "roads1", "car1", "2", "1", "3" };
+string[] a = args.Length == 0 ? new[] { "roads1", "car1", "2", "1", "3" } : args;
+if (a.Length != 5 || !Scene.Tracks.Contains(a[0]) || a[1] != Scene.Car || !a.Skip(2).All(n => int.TryParse(n, out _))) {
+	Console.WriteLine("usage: example TRACK CAR MODE FLOW DENSITY, e.g. roads1 car1 2 1 3 (tracks: "
+		+ string.Join(", ", Scene.Tracks) + "; car: " + Scene.Car + ")");
+	return 1;
+}
 Scene scene = Scene.Race(a[0], a[1], int.Parse(a[2]), int.Parse(a[3]), int.Parse(a[4]));
 touchControl touch = scene.touch;
 Console.WriteLine(scene.Status());
@@ -45,3 +51,4 @@ while ((line = Console.ReadLine()) != null) {
 	Console.WriteLine(scene.Status());
 }
 Engine.Quit();
+return 0;

@@ -8,6 +8,8 @@ using EVP;
 public class Scene {
 	public const int RoadLayer = 8, PathLayer = 9, PlayerLayer = 10, FrontLayer = 14, RearLayer = 15;
 	public const float FrameTime = 0.02f;
+	public static readonly string[] Tracks = { "roads1", "roads2", "roads3" };
+	public const string Car = "car1";
 	public GameObject trafficPrefab;
 	public Transform cam;
 	public touchControl touch;
@@ -65,13 +67,13 @@ public class Scene {
 	void Build() {
 		trafficPrefab = TrafficCar();
 		GameObject[] pieces = { RoadPiece(0), RoadPiece(1), RoadPiece(2) };
-		foreach (string name in new[] { "roads1", "roads2", "roads3" }) {
+		foreach (string name in Tracks) {
 			GameObject pack = Obj(name, null);
 			pack.AddComponent<roadsPack>().roadGroup = pieces;
 			Engine.Prefab(pack);
 			Resources.registered[name] = pack;
 		}
-		Resources.registered["car1"] = PlayerCar();
+		Resources.registered[Car] = PlayerCar();
 
 		worldControl world = Obj("worldControl", null).AddComponent<worldControl>();
 		world.traffic = new[] { trafficPrefab };
@@ -154,7 +156,7 @@ public class Scene {
 	}
 
 	static GameObject PlayerCar() {
-		GameObject car = CarBody("car1", "Player", PlayerLayer, false);
+		GameObject car = CarBody(Car, "Player", PlayerLayer, false);
 		car.AddComponent<VehicleController>();
 		car.AddComponent<VehicleStandardInput>().enabled = false;
 		playerCar p = car.AddComponent<playerCar>();
