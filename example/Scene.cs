@@ -109,7 +109,6 @@ public class Scene {
 		touch.buttonRight = Obj("buttonRight", tc);
 	}
 
-
 	static T Shown<T>(GameObject g) where T : Component, new() {
 		g.AddComponent<Renderer>();
 		return g.AddComponent<T>();

@@ -287,14 +287,14 @@ namespace UnityEngine {
 			foreach (GameObject g in objects.ToArray())
 				if (g.activeInHierarchy) foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour && !c.awoken) { c.awoken = true; Call(c, "Awake"); }
 			foreach (GameObject g in objects.ToArray())
-				if (!g.destroyed && g.activeInHierarchy)
+				if (g.activeInHierarchy)
 					foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b && b.awoken && !b.started && b.enabled) { b.started = true; Call(b, "Start"); }
 		}
 
 		static void Send(string message) {
 			foreach (GameObject g in objects.ToArray())
-				if (!g.destroyed && g.activeInHierarchy)
-					foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b && b.started && b.enabled && !b.destroyed) Call(b, message);
+				if (g.activeInHierarchy)
+					foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b && b.started && b.enabled) Call(b, message);
 		}
 
 		internal static void SendTo(GameObject g, string message, object arg) {
@@ -339,7 +339,7 @@ namespace UnityEngine {
 				Component c = (Component)o;
 				if (c is MonoBehaviour && c.awoken) Call(c, "OnDestroy");
 				c.destroyed = true;
-				if (!c.go.destroyed && !(c is Transform)) c.go.components.Remove(c);
+				if (!(c is Transform)) c.go.components.Remove(c);
 			}
 		}
 
