@@ -214,6 +214,7 @@ public class gameplayControl : MonoBehaviour {
 		raceTime = 0;
 		distance = 0;
 		score = 0;
+		if(camState == "nose") switchCam();
 		camState = "follow";
 		StartCoroutine(worldControl.wc.reloadWorld());
 		yield return new WaitForSeconds(1f);

@@ -35,7 +35,7 @@ public class touchControl : MonoBehaviour
         }
     }
 
-    void Update()
+    void FixedUpdate()
     {
         if (!Application.isEditor)
         {
@@ -63,7 +63,7 @@ public class touchControl : MonoBehaviour
             }
         }
         
-        // Set every frame, so any other value is overwritten.
+        // Set every physics step, so any other value is overwritten.
         myCar.maxSteerAngle = 30; //so can complete turn 360
         // Sideways push grows with steering and speed, adding turn on top of the wheels; it
         // applies in the editor too.

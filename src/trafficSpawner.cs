@@ -31,12 +31,12 @@ public class trafficSpawner : MonoBehaviour {
 			// Cars appear only in a ring 200 to 300 units from the player: out of the way, but not
 			// too far off.
 			if (Vector3.Distance (transform.position, player.position) > 200 && Vector3.Distance (transform.position, player.position) < 300) {
-				if (direction == "F" && worldControl.wc.trafficCountF <= DATA.gameData.MTF) {
+				if (direction == "F" && worldControl.wc.trafficCountF < DATA.gameData.MTF) {
 					GameObject instance = (GameObject)Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], transform.position, transform.rotation);
 					instance.GetComponent<trafficDriver> ().speed = 20;
 					instance.layer = 14;		// send object to front layer
 					worldControl.wc.trafficCountF++;
-				} else if(direction == "B" && worldControl.wc.trafficCountB <= DATA.gameData.MTB) {
+				} else if(direction == "B" && worldControl.wc.trafficCountB < DATA.gameData.MTB) {
 					GameObject instance = (GameObject)Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], transform.position, transform.rotation);
 					instance.GetComponent<trafficDriver> ().speed = 20;
 					instance.layer = 15;		// send object to rear layer

@@ -34,6 +34,21 @@ public class RaceTests : GameTest {
 	}
 
 	[Fact]
+	public void SidewaysPushIsTheSameAtAnyFrameRate() {
+		float[] side = new float[2];
+		for (int i = 0; i < 2; i++) {
+			Race();
+			scene.touch.inputGas = 1;
+			Scene.Run(1);
+			scene.touch.inputSteer = 1;
+			for (int f = 0; f < 10 * (i + 1); f++) Engine.Step(Scene.FrameTime / (i + 1));
+			side[i] = Vector3.Dot(body.velocity, player.TransformDirection(Vector3.right));
+		}
+		Assert.True(side[0] > 0);
+		Assert.Equal(side[0], side[1], 0.001f);
+	}
+
+	[Fact]
 	public void TiltSteersInSteerModeOne() {
 		Scene.StartData("roads1", "car1", 2);
 		PlayerPrefs.SetInt("optSteerMode", 1);
