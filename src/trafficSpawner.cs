@@ -32,12 +32,12 @@ public class trafficSpawner : MonoBehaviour {
 			// too far off.
 			if (Vector3.Distance (transform.position, player.position) > 200 && Vector3.Distance (transform.position, player.position) < 300) {
 				if (direction == "F" && worldControl.wc.trafficCountF < DATA.gameData.MTF) {
-					GameObject instance = (GameObject)Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], transform.position, transform.rotation);
+					GameObject instance = Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], transform.position, transform.rotation);
 					instance.GetComponent<trafficDriver> ().speed = 20;
 					instance.layer = 14;		// send object to front layer
 					worldControl.wc.trafficCountF++;
 				} else if(direction == "B" && worldControl.wc.trafficCountB < DATA.gameData.MTB) {
-					GameObject instance = (GameObject)Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], transform.position, transform.rotation);
+					GameObject instance = Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], transform.position, transform.rotation);
 					instance.GetComponent<trafficDriver> ().speed = 20;
 					instance.layer = 15;		// send object to rear layer
 					worldControl.wc.trafficCountB++;

@@ -80,7 +80,7 @@ public class trafficSpawner2 : MonoBehaviour {
 
 	void loadCar(string dir, int lane){
 		if (dir == "F") {
-			GameObject instance = (GameObject)Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], spLane[lane-1].position, spLane[lane-1].rotation);
+			GameObject instance = Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], spLane[lane-1].position, spLane[lane-1].rotation);
 			instance.GetComponent<trafficDriver> ().speed = 20;
 			instance.GetComponent<trafficDriver> ().lane = lane;
 			instance.GetComponent<trafficDriver> ().direction = dir;
@@ -90,7 +90,7 @@ public class trafficSpawner2 : MonoBehaviour {
 			// trafficDriver.OnDestroy removes it and decrements the count.
 			worldControl.wc.liveTrafficF.Add(instance.transform);
 		} else {
-			GameObject instance = (GameObject)Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], spLane[lane-1].position, spLane[lane-1].rotation);
+			GameObject instance = Instantiate (worldControl.wc.traffic [Random.Range (0, worldControl.wc.traffic.Length)], spLane[lane-1].position, spLane[lane-1].rotation);
 			instance.GetComponent<trafficDriver> ().speed = 20;
 			// Rear cars number lanes within their own direction, so spawn lane 3 becomes lane 2
 			// and spawn lane 4 becomes lane 1.

@@ -58,7 +58,7 @@ public class worldControl : MonoBehaviour {
 		// the same. For example, a player at (600, 2, 800) is about 1000 units out, so everything
 		// moves by (-600, 0, -800).
 		if (playerTransform.position.magnitude > 900){
-			playerTransform.transform.position = playerTransform.transform.position - resetValue;
+			playerTransform.position = playerTransform.position - resetValue;
 
 			// Only objects tagged Road or Traffic are moved; anything else keeps its coordinates.
 			GameObject[] entitiesRes = GameObject.FindGameObjectsWithTag ("Road");
@@ -76,7 +76,7 @@ public class worldControl : MonoBehaviour {
 	public void spawnRoad(){
 		// The integer Random.Range excludes the upper bound, so only roadX[0] to roadX[2] are ever
 		// picked.
-		GameObject newRoad = (GameObject)Instantiate (roadX[Random.Range(0, 3)], road1.spawnNext.position, road1.spawnNext.rotation);
+		GameObject newRoad = Instantiate (roadX[Random.Range(0, 3)], road1.spawnNext.position, road1.spawnNext.rotation);
 		road roadScript = newRoad.GetComponent<road> ();
 		roadScript.controlScript = this;
 
@@ -91,7 +91,7 @@ public class worldControl : MonoBehaviour {
 
 	public void setupRoads(){
 		
-		GameObject newRoad = (GameObject)Instantiate (roadX[Random.Range(0, 3)], new Vector3 (0, 0, -250), Quaternion.identity);
+		GameObject newRoad = Instantiate (roadX[Random.Range(0, 3)], new Vector3 (0, 0, -250), Quaternion.identity);
 		road roadScript =  newRoad.GetComponent<road> ();
 		roadScript.controlScript = this;
 		road3 = roadScript;
@@ -102,16 +102,16 @@ public class worldControl : MonoBehaviour {
 		newRoad.GetComponent<BoxCollider> ().enabled = false; //disable first EndBox
 
 		// The middle piece, where the player is placed, is always roadX[2].
-		newRoad = (GameObject)Instantiate (roadX [2], sp.position, sp.rotation);
+		newRoad = Instantiate (roadX [2], sp.position, sp.rotation);
 		roadScript = newRoad.GetComponent<road>();
 		roadScript.controlScript = this;
 		road2 = roadScript;
 		sp = roadScript.spawnNext;
 		
-		playerTransform.transform.position = roadScript.plrStartPos.position; //place our player correctly on road
-		playerTransform.transform.rotation = roadScript.plrStartPos.rotation;
+		playerTransform.position = roadScript.plrStartPos.position; //place our player correctly on road
+		playerTransform.rotation = roadScript.plrStartPos.rotation;
 
-		newRoad = (GameObject)Instantiate (roadX [Random.Range(0, 3)], sp.position, sp.rotation);
+		newRoad = Instantiate (roadX [Random.Range(0, 3)], sp.position, sp.rotation);
 		roadScript = newRoad.GetComponent<road>();
 		roadScript.controlScript = this;
 		road1 = roadScript;

@@ -22,7 +22,7 @@ namespace UnityEngine {
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public static implicit operator bool(Object o) => Alive(o);
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, Quaternion.identity);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)(Object)Engine.Clone(original, position, rotation);
 		public static void Destroy(Object obj) { if (obj) Engine.doomed.Add(obj); }
 		public static void DontDestroyOnLoad(Object obj) {
 			Transform t = obj is GameObject g ? g.transform : ((Component)obj).transform;

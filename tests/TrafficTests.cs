@@ -12,7 +12,7 @@ public class TrafficTests : GameTest {
 
 	// a forward car placed as trafficSpawner2 places one
 	trafficDriver Car(float x, float z, int lane) {
-		GameObject car = (GameObject)Object.Instantiate(scene.trafficPrefab, new Vector3(x, 0, z), Quaternion.identity);
+		GameObject car = Object.Instantiate(scene.trafficPrefab, new Vector3(x, 0, z), Quaternion.identity);
 		trafficDriver driver = car.GetComponent<trafficDriver>();
 		driver.lane = lane;
 		driver.direction = "F";

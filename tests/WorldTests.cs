@@ -49,7 +49,7 @@ public class WorldTests : GameTest {
 	[Fact]
 	public void OriginShiftsPast900Units() {
 		Scene scene = Scene.Race("roads1", "car1", 2, 1, 0);
-		GameObject car = (GameObject)Object.Instantiate(scene.trafficPrefab, new Vector3(610, 0, 830), Quaternion.identity);
+		GameObject car = Object.Instantiate(scene.trafficPrefab, new Vector3(610, 0, 830), Quaternion.identity);
 		player.position = new Vector3(600, 1, 800);
 		Engine.Step();
 		Assert.Equal(new Vector3(0, 1, 0), player.position);
