@@ -10,8 +10,6 @@ public class camFollow : MonoBehaviour {
 	public float rotationDamping = 3.0f;
 
 	public float adjust;
-
-	private Vector3 temp;
 	
 	void Start(){
 		// fetch specific player transform
@@ -48,9 +46,8 @@ public class camFollow : MonoBehaviour {
 		transform.position -= currentRotation * Vector3.forward * distance;
 		
 		// Set the height of the camera
-		temp = new Vector3(transform.position.x, currentHeight, transform.position.z);
 		// Height is applied after the offset so it uses the damped value, not the target's own y.
-		transform.position = temp;
+		transform.position = new Vector3(transform.position.x, currentHeight, transform.position.z);
 		
 		// Always look at the target
 		transform.LookAt (target);

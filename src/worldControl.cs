@@ -115,7 +115,6 @@ public class worldControl : MonoBehaviour {
 		roadScript = newRoad.GetComponent<road>();
 		roadScript.controlScript = this;
 		road1 = roadScript;
-		sp = roadScript.spawnNext;
 
 		playerResetPos = road2.plrStartPos;
 	}
