@@ -8,9 +8,9 @@ public class angleCheck : MonoBehaviour {
     void Update()
     {
         Vector3 vDirToTarget = target.position - transform.position;
-        Vector3 vCarVelocity = transform.forward;
+        Vector3 vCarForward = transform.forward;
         // Angle in degrees, 0 to 180, between forward and the direction to the target.
-        angle = Vector3.Angle(vDirToTarget, vCarVelocity);
+        angle = Vector3.Angle(vDirToTarget, vCarForward);
         print(angle);
     }
 }

@@ -175,9 +175,9 @@ public class gameplayControl : MonoBehaviour {
 	public void switchCam(){
 		if(camState == "follow"){
 			camState = "followHigh";
-			camFollow org = myCamera.GetComponent<camFollow>();
-			org.distance = 8;
-			org.height = 4;
+			camFollow followScript = myCamera.GetComponent<camFollow>();
+			followScript.distance = 8;
+			followScript.height = 4;
 		}else if(camState == "followHigh"){
 			camState = "nose";
 			myCamera.position = player.camPosNose.position;
@@ -187,10 +187,10 @@ public class gameplayControl : MonoBehaviour {
 		}else if(camState == "nose"){
 			camState = "follow";
 			myCamera.parent = null;
-			camFollow org = myCamera.GetComponent<camFollow>();
-			org.enabled = true;
-			org.distance = 6;
-			org.height = 2;
+			camFollow followScript = myCamera.GetComponent<camFollow>();
+			followScript.enabled = true;
+			followScript.distance = 6;
+			followScript.height = 2;
 		}
 
 	}

@@ -18,7 +18,7 @@ public class trafficDriver : MonoBehaviour {
 	public bool changingLanes;
 
 	public float steer;
-	private float hRotation;
+	private float heightCorrection;
 	public float oldD = -1;
 	public float distF = -1;
 	public float speed;
@@ -44,7 +44,7 @@ public class trafficDriver : MonoBehaviour {
 		laneJustChanged = false;
 
 		InvokeRepeating ("driverUpdate", .1f, .3f); //no need to be real-time
-		InvokeRepeating ("driverUpdate2", .1f, .2f);
+		InvokeRepeating ("heightUpdate", .1f, .2f);
 		InvokeRepeating ("changeSpeed", 1f, 3f);
 		InvokeRepeating ("optimize", 1f, 3f);
 
@@ -114,7 +114,7 @@ public class trafficDriver : MonoBehaviour {
 			// changeSpeed and optimize keep running after a crash, so crashed cars that have gone
 			// out of view are still removed.
 			CancelInvoke ("driverUpdate");
-			CancelInvoke ("driverUpdate2");
+			CancelInvoke ("heightUpdate");
 			CancelInvoke ("driverUpdate3");
 			// The dying flag ensures only the first player hit starts flashAndKill.
 			if (!dying && other.tag == "Player") {
@@ -243,13 +243,13 @@ public class trafficDriver : MonoBehaviour {
 
 	}
 	
-	void driverUpdate2 (){ //measures height above the road surface
+	void heightUpdate (){ //measures height above the road surface
 		RaycastHit hit;
 		if (Physics.Raycast (driverSensor.position, driverSensor.TransformDirection (Vector3.down), out hit, 5, roadSurfaceMask)) {
 			if (hit.distance > 1.01f) {
-				hRotation = -(hit.distance - 1.01f);
+				heightCorrection = -(hit.distance - 1.01f);
 			} else {
-				hRotation = 1.01f - hit.distance;
+				heightCorrection = 1.01f - hit.distance;
 			}
 		}
 	}
