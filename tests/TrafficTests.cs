@@ -54,7 +54,7 @@ public class TrafficTests : GameTest {
 		foreach (Transform t in world.liveTrafficB) {
 			trafficDriver d = t.GetComponent<trafficDriver>();
 			Assert.Equal("B", d.direction);
-			Assert.Equal(15, t.gameObject.layer);
+			Assert.Equal(Scene.RearLayer, t.gameObject.layer);
 			Assert.True(t.forward.z < -0.9f && t.position.x < 0 && t.position.z > player.position.z);
 		}
 	}
