@@ -87,8 +87,7 @@ public class gameplayControl : MonoBehaviour {
 		// game mode score
 		if(DATA.gameData.lvlGameMode == 1){
 			if(myCar.speed > 20){
-				// Points accrue only above 20 m/s; at 30 m/s for one second this adds 30 × 10 =
-				// 300.
+				// Points accrue only above 20 m/s.
 				score += myCar.speed * Time.deltaTime * (myCar.speed - 20f);
 			}
 		}else if(DATA.gameData.lvlGameMode == 2){
@@ -111,13 +110,11 @@ public class gameplayControl : MonoBehaviour {
 		}else if(DATA.gameData.lvlGameMode == 2){
 			// game mode endless
 			finishScreen.SetActive(true);
-			// Average speed times 5000; 40 m/s average gives 200000.
 			score = distance/raceTime * 5000;
 		}else{
 			// game mode time trial
 		}
-		// Density 3 multiplies by 5 and density 1 by 5/3. From 200000 at density 3 this gives
-		// 1000000, which is 1000 credits, or 1200 on a two-way road.
+		// Density 3 multiplies by 5 and density 1 by 5/3.
 		score = score * 5 * DATA.gameData.lvlTrafficDensity/3;
 		txt_earned.text += "Traffic density bonus: X" + DATA.gameData.lvlTrafficDensity.ToString() + "\n";
 		if(DATA.gameData.lvlFlow == 2){

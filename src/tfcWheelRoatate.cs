@@ -8,8 +8,7 @@ public class tfcWheelRoatate : MonoBehaviour {
     {
         if (!driverScript.crashed && Vector3.Distance(worldControl.wc.playerTransform.position, transform.position) < 15) //optimize: only update near player
         {
-            // Speed over circumference gives turns per second; at speed 6.28 with radius 1 that is
-            // 360 degrees per second.
+            // Speed over circumference gives turns per second.
             transform.Rotate(Time.deltaTime * 360 * (driverScript.speed / (2 * Mathf.PI * wheelRadius)), 0, 0); //360 degrees per rotation
         }
     }

@@ -83,8 +83,7 @@ public class trafficDriver : MonoBehaviour {
 			}
 		} else { lightsScript.brakesOn = true; }
 
-		// Brake lights come on when speed is more than 3 above either limit; for example, speed 24
-		// against a holdupSpeed of 20.
+		// Brake lights come on when speed is more than 3 above either limit.
 		if ((speed - holdupSpeed )> 3 || (speed - targetSpeed) > 3 || crashed) {
 			lightsScript.brakesOn = true;
 		} else {
@@ -159,8 +158,6 @@ public class trafficDriver : MonoBehaviour {
 			deltaD = oldD - distF;
 		}
 
-		// Worked example: with targetDistance 5.6 and distF 6.2, drift is -0.6, deltaDTarget is
-		// 0.1, and with deltaD 0 targetSteer comes out at 0.2.
 		drift = targetDistance - distF;
 		deltaDTarget = -drift / 6f;
 		deltaDDifference = deltaDTarget - deltaD;
@@ -175,9 +172,8 @@ public class trafficDriver : MonoBehaviour {
 				trafficDriver tScript = hit.collider.gameObject.GetComponent<trafficDriver> (); //cache script on radar object
 				if (tScript.direction == direction && tScript.lane == lane) { //same direction and same lane, follow behind it at same speed
 					if (speed > tScript.speed) {		//slow down to match speed
-						// Follows with a 3-unit gap: a leader 12 units ahead gives a holdupSpeed
-						// of 9, capped at targetSpeed. If this car is not faster, holdupSpeed
-						// keeps its previous value.
+						// Follows with a 3-unit gap, capped at targetSpeed. If this car is not
+						// faster, holdupSpeed keeps its previous value.
 						holdupSpeed = Mathf.Clamp (hit.distance - 3f, 0, targetSpeed);
 					}
 					if (tScript.speed < 1 && hit.distance < 5) {

@@ -55,8 +55,7 @@ public class worldControl : MonoBehaviour {
 
 		// Once the player is more than 900 units from the origin, the player, the roads and the
 		// traffic all shift by the player's horizontal offset, so their relative positions stay
-		// the same. For example, a player at (600, 2, 800) is about 1000 units out, so everything
-		// moves by (-600, 0, -800).
+		// the same.
 		if (playerTransform.position.magnitude > 900){
 			playerTransform.position = playerTransform.position - resetValue;
 
